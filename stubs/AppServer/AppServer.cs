@@ -27,10 +27,12 @@ namespace AppServerStandIn
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            if (!Providers.ContainsKey(ProviderName))
-                Providers[ProviderName] = new List<object[]>();
-            Providers[ProviderName].AddRange(((object[])Delta).OfType<object[]>());
-            object[] errors = ((object[])Delta).Where(item => !(item is object[])).ToArray();
+            List<object[]> rows;
+            if (!Providers.TryGetValue(ProviderName, out rows))
+                Providers[ProviderName] = rows = new List<object[]>();
+            var delta = (object[])Delta;
+            rows.AddRange(delta.OfType<object[]>());
+            object[] errors = delta.Where(item => !(item is object[])).ToArray();
             ErrorCount = errors.Length;
             return errors.Length == 0 ? null : errors;
         }

@@ -35,13 +35,14 @@ namespace AppServerStandIn
             XmlDictionaryReader reader = request.GetReaderAtBodyContents();
             string ns = reader.NamespaceURI;
             reader.ReadStartElement();
-            foreach (ParameterInfo part in parts.Where(p => !p.IsOut))
+            ParameterInfo[] inParts = parts.Where(p => !p.IsOut).ToArray();
+            foreach (ParameterInfo part in inParts)
             {
                 reader.MoveToContent();
                 if (reader.IsStartElement(part.Name, ns))
                     args[part.Position] = Serializer(part.ParameterType, part.Name, ns).ReadObject(reader);
             }
-            Console.WriteLine(name + "(" + string.Join(", ", parts.Where(p => !p.IsOut).Select(p => Show(args[p.Position]))) + ")");
+            Console.WriteLine(name + "(" + string.Join(", ", inParts.Select(p => Show(args[p.Position]))) + ")");
 
             string refusal = name != "ProgramLogin" && !server.LoggedIn ? "The session has not logged in" : null;
             object result = null;

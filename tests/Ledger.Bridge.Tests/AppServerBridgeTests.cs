@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Midas;
 using Xunit;
@@ -27,9 +28,9 @@ namespace Ledger.Bridge.Tests
             return bridge;
         }
 
-        private void Apply(IAppServer bridge, string provider, params object[] rows)
+        private void Apply(IAppServer bridge, string provider, params object[][] rows)
         {
-            Assert.Equal(DBNull.Value, bridge.AS_ApplyUpdates(provider, rows, 0, out int errors, ref owner));
+            Assert.Equal(DBNull.Value, bridge.AS_ApplyUpdates(provider, rows.ToArray<object>(), 0, out int errors, ref owner));
             Assert.Equal(0, errors);
         }
 
