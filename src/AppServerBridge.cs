@@ -141,9 +141,8 @@ namespace Ledger.Bridge
             try
             {
                 result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
-                // Params is cleared after the call; values the service writes back into pArrParams
-                // are not returned to the caller.
-                Params = "";
+                // The values the service writes back into pArrParams are returned to the caller.
+                Params = pArrParams;
                 return result;
             }
             catch (FaultException e)
@@ -154,14 +153,14 @@ namespace Ledger.Bridge
             {
                 InicializaServer();
                 retryResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
-                Params = "";
+                Params = pArrParams;
                 return retryResult;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
                 result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
-                Params = "";
+                Params = pArrParams;
                 return result;
             }
             catch (System.Exception e)

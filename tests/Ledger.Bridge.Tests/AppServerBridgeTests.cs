@@ -55,6 +55,9 @@ namespace Ledger.Bridge.Tests
             Assert.Equal(new object[] { new object[] { 1, "pen" }, new object[] { 2, "ink" } }, rows);
             Assert.Equal(2, count);
             Assert.Equal(new object[] { "" }, bridge.AS_GetParams("orders", ref owner));
+            parameters = new object[] { "from", 3 };
+            bridge.AS_GetRecords("orders", 1, out count, 0, "", ref parameters, ref owner);
+            Assert.Equal(new object[] { "from", 3 }, parameters);
         }
 
         [Fact]
