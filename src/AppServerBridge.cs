@@ -582,10 +582,19 @@ namespace Ledger.Bridge
         #endregion
         /// <summary>
         /// Saves both values so InicializaServer can rebuild the channel after a failure. Calling
-        /// this again replaces the channel without closing the previous one.
+        /// this again closes the previous channel, as Dispose does, or aborts it when the close
+        /// fails, before replacing it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
+            try
+            {
+                Dispose();
+            }
+            catch (CommunicationException)
+            {
+                ((IClientChannel)com).Abort();
+            }
             g_valueA = valueA;
             g_valueB = valueB;
             var ServiceFactory = new ServiceWrapper<ServiceReference.IBridgeService>(valueA, valueB);

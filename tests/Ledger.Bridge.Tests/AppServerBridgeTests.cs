@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using Midas;
 using Xunit;
@@ -34,6 +35,12 @@ namespace Ledger.Bridge.Tests
             Assert.Equal(0, errors);
         }
 
+        private int OpenConnections()
+        {
+            return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Count(c => c.RemoteEndPoint.Port == int.Parse(server.Port) && c.State == TcpState.Established);
+        }
+
         [Fact]
         public void LoginAnswersTheUserOrTheReason()
         {
@@ -43,6 +50,11 @@ namespace Ledger.Bridge.Tests
             Assert.Equal(new object[] { "ana" }, data);
             Assert.Equal(1, bridge.ProgramLogin(new object[] { "" }, out _, out string error));
             Assert.Equal("No user given", error);
+
+            int open = OpenConnections();
+            bridge.Set_Appserver("localhost", server.Port);
+            Assert.Equal(0, bridge.ProgramLogin(new object[] { "ana" }, out _, out _));
+            Assert.Equal(open, OpenConnections());
         }
 
         [Fact]
