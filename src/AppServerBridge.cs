@@ -23,7 +23,7 @@ namespace Ledger.Bridge
         /// Null until Set_Appserver runs; every forwarding method dereferences it, so Set_Appserver
         /// must be called before any other member.
         /// </summary>
-        private ServiceReference.IBridgeService com;
+        private ServiceReference.IBridgeService service;
         /// <summary>
         /// Holds the last login input so InicializaServer can replay the same login after a
         /// reconnect.
@@ -71,7 +71,7 @@ namespace Ledger.Bridge
             try
             {
                 
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                result = service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM caller receives an empty variant
                 // rather than a null reference.
                 if(result == null)
@@ -90,7 +90,7 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                retryResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                retryResult = service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if(retryResult == null)
                 {
                     return System.DBNull.Value;
@@ -100,7 +100,7 @@ namespace Ledger.Bridge
             catch (TimeoutException)
             {
                 InicializaServer();
-                timeoutResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                timeoutResult = service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if(timeoutResult == null)
                 {
                     return System.DBNull.Value;
@@ -140,7 +140,7 @@ namespace Ledger.Bridge
             }
             try
             {
-                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
+                result = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
                 // The values the service writes back into pArrParams are returned to the caller.
                 Params = pArrParams;
                 return result;
@@ -152,14 +152,14 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                retryResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
+                retryResult = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
                 Params = pArrParams;
                 return retryResult;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
+                result = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
                 Params = pArrParams;
                 return result;
             }
@@ -186,7 +186,7 @@ namespace Ledger.Bridge
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, pArrData);
+                return service.AS_DataRequest(ProviderName, pArrData);
             }
             catch (FaultException e)
             {
@@ -195,7 +195,7 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return result = com.AS_DataRequest(ProviderName, pArrData);
+                return result = service.AS_DataRequest(ProviderName, pArrData);
             }
             catch (TimeoutException e)
             {
@@ -214,7 +214,7 @@ namespace Ledger.Bridge
             object result;
             try
             {
-                return com.AS_GetProviderNames();
+                return service.AS_GetProviderNames();
             }
             catch (FaultException e)
             {
@@ -223,7 +223,7 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return result = com.AS_GetProviderNames();
+                return result = service.AS_GetProviderNames();
             }
             catch (TimeoutException e)
             {
@@ -240,7 +240,7 @@ namespace Ledger.Bridge
             object result;
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return service.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -249,7 +249,7 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return result = com.AS_GetParams(ProviderName, ref OwnerData);
+                return result = service.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -266,7 +266,7 @@ namespace Ledger.Bridge
             object result;
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -275,7 +275,7 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return result = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return result = service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -295,7 +295,7 @@ namespace Ledger.Bridge
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                service.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -332,7 +332,7 @@ namespace Ledger.Bridge
             {
                 g_data_in = p_data_in;
                 pDataIN = (object[])p_data_in;
-                i = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                i = service.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return i;
             }
@@ -382,7 +382,7 @@ namespace Ledger.Bridge
             
             try
             {
-                i =  com.Generic(pArrIN, out pArrOUT);
+                i =  service.Generic(pArrIN, out pArrOUT);
                 pDataOUT = pArrOUT;
                 return i;
             }
@@ -408,7 +408,7 @@ namespace Ledger.Bridge
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return service.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -435,7 +435,7 @@ namespace Ledger.Bridge
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                service.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException e)
             {
@@ -462,7 +462,7 @@ namespace Ledger.Bridge
             try
             {
                 pArrParams = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(pArrParams, pStParams, pStTipUsua, pStCodUsua, out pArrOUT);
+                service.BuscarPathProgramaArreglo(pArrParams, pStParams, pStTipUsua, pStCodUsua, out pArrOUT);
                 pDataOUT = pArrOUT;
             }
             catch (FaultException e)
@@ -490,7 +490,7 @@ namespace Ledger.Bridge
             try
             {
                 pArrayParams = (object[])pDataIN;
-                i = com.GenerarRMT(pArrayParams);
+                i = service.GenerarRMT(pArrayParams);
                 return i;
             }
             catch (FaultException e)
@@ -517,7 +517,7 @@ namespace Ledger.Bridge
             try
             {
                 pDataINHast = (object[])pDataIN;
-                com.AsignaEmpresa(pDataINHast);
+                service.AsignaEmpresa(pDataINHast);
             }
             catch (FaultException e)
             {
@@ -550,7 +550,7 @@ namespace Ledger.Bridge
             try
             {
                 pDataINHast = (object[])pDataIN;
-                i = com.EjecutarSQL(pDataINHast, out pDataOUTA, out pStError);
+                i = service.EjecutarSQL(pDataINHast, out pDataOUTA, out pStError);
                 pDataOUT = pDataOUTA;
                 return i;
             }
@@ -562,7 +562,7 @@ namespace Ledger.Bridge
             {
                 InicializaServer();
                 pDataINA =(object[])pDataIN;
-                int retryResult = com.EjecutarSQL(pDataINA, out pDataOUTA, out pStError);
+                int retryResult = service.EjecutarSQL(pDataINA, out pDataOUTA, out pStError);
                 pDataOUT = pDataOUTA;
                 return retryResult;
             }
@@ -570,7 +570,7 @@ namespace Ledger.Bridge
             {
                 InicializaServer();
                 pDataINA = (object[])pDataIN;
-                int retryResult = com.EjecutarSQL(pDataINA, out pDataOUTA, out pStError);
+                int retryResult = service.EjecutarSQL(pDataINA, out pDataOUTA, out pStError);
                 pDataOUT = pDataOUTA;
                 return retryResult;
             }
@@ -593,12 +593,12 @@ namespace Ledger.Bridge
             }
             catch (CommunicationException)
             {
-                ((IClientChannel)com).Abort();
+                ((IClientChannel)service).Abort();
             }
             g_valueA = valueA;
             g_valueB = valueB;
             var ServiceFactory = new ServiceWrapper<ServiceReference.IBridgeService>(valueA, valueB);
-            com = ServiceFactory.Channel;
+            service = ServiceFactory.Channel;
         }
 
         /// <summary>
@@ -612,16 +612,16 @@ namespace Ledger.Bridge
         public void Dispose()
         {
             //code to dispose the managed resources of the class
-            if (com != null)
+            if (service != null)
             {
                 // A faulted WCF channel throws on Close, so it is aborted instead.
-                if (((IClientChannel)this.com).State == CommunicationState.Faulted)
+                if (((IClientChannel)service).State == CommunicationState.Faulted)
                 {
-                    ((IClientChannel)this.com).Abort();
+                    ((IClientChannel)service).Abort();
                 }
                 else
                 {
-                    ((IClientChannel)this.com).Close();
+                    ((IClientChannel)service).Close();
                 }
             }
         }
