@@ -176,7 +176,6 @@ namespace Ledger.Bridge
         public object AS_DataRequest(string ProviderName, object Data)
         {
             object[] pArrData;
-            object result;
             if (!(Data is System.DBNull))
                 pArrData = (object[])Data;
             else
@@ -195,7 +194,7 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return result = service.AS_DataRequest(ProviderName, pArrData);
+                return service.AS_DataRequest(ProviderName, pArrData);
             }
             catch (TimeoutException e)
             {
@@ -211,7 +210,6 @@ namespace Ledger.Bridge
 
         public object AS_GetProviderNames()
         {
-            object result;
             try
             {
                 return service.AS_GetProviderNames();
@@ -223,7 +221,7 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return result = service.AS_GetProviderNames();
+                return service.AS_GetProviderNames();
             }
             catch (TimeoutException e)
             {
@@ -237,7 +235,6 @@ namespace Ledger.Bridge
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            object result;
             try
             {
                 return service.AS_GetParams(ProviderName, ref OwnerData);
@@ -249,7 +246,7 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return result = service.AS_GetParams(ProviderName, ref OwnerData);
+                return service.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -263,7 +260,6 @@ namespace Ledger.Bridge
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            object result;
             try
             {
                 return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -275,7 +271,7 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return result = service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -325,14 +321,12 @@ namespace Ledger.Bridge
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
-            object[] pDataIN;
             object[] pDataOUT;
             int i;
             try
             {
                 g_data_in = p_data_in;
-                pDataIN = (object[])p_data_in;
-                i = service.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                i = service.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return i;
             }
@@ -382,7 +376,7 @@ namespace Ledger.Bridge
             
             try
             {
-                i =  service.Generic(pArrIN, out pArrOUT);
+                i = service.Generic(pArrIN, out pArrOUT);
                 pDataOUT = pArrOUT;
                 return i;
             }
@@ -457,12 +451,10 @@ namespace Ledger.Bridge
 
         public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
         {
-            object[] pArrParams;
             object[] pArrOUT;
             try
             {
-                pArrParams = (object[])pArrPrograma;
-                service.BuscarPathProgramaArreglo(pArrParams, pStParams, pStTipUsua, pStCodUsua, out pArrOUT);
+                service.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pArrOUT);
                 pDataOUT = pArrOUT;
             }
             catch (FaultException e)
@@ -485,13 +477,9 @@ namespace Ledger.Bridge
 
         public int GenerarRMT(object pDataIN)
         {
-            object[] pArrayParams;
-            int i;
             try
             {
-                pArrayParams = (object[])pDataIN;
-                i = service.GenerarRMT(pArrayParams);
-                return i;
+                return service.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -513,11 +501,9 @@ namespace Ledger.Bridge
 
         public void AsignaEmpresa (object pDataIN)
         {
-            object[] pDataINHast;
             try
             {
-                pDataINHast = (object[])pDataIN;
-                service.AsignaEmpresa(pDataINHast);
+                service.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -543,14 +529,11 @@ namespace Ledger.Bridge
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] pDataINHast;
-            object[] pDataINA;
             object[] pDataOUTA;
             int i;
             try
             {
-                pDataINHast = (object[])pDataIN;
-                i = service.EjecutarSQL(pDataINHast, out pDataOUTA, out pStError);
+                i = service.EjecutarSQL((object[])pDataIN, out pDataOUTA, out pStError);
                 pDataOUT = pDataOUTA;
                 return i;
             }
@@ -561,16 +544,14 @@ namespace Ledger.Bridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                pDataINA =(object[])pDataIN;
-                int retryResult = service.EjecutarSQL(pDataINA, out pDataOUTA, out pStError);
+                int retryResult = service.EjecutarSQL((object[])pDataIN, out pDataOUTA, out pStError);
                 pDataOUT = pDataOUTA;
                 return retryResult;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                pDataINA = (object[])pDataIN;
-                int retryResult = service.EjecutarSQL(pDataINA, out pDataOUTA, out pStError);
+                int retryResult = service.EjecutarSQL((object[])pDataIN, out pDataOUTA, out pStError);
                 pDataOUT = pDataOUTA;
                 return retryResult;
             }
@@ -597,8 +578,7 @@ namespace Ledger.Bridge
             }
             g_valueA = valueA;
             g_valueB = valueB;
-            var ServiceFactory = new ServiceWrapper<ServiceReference.IBridgeService>(valueA, valueB);
-            service = ServiceFactory.Channel;
+            service = new ServiceWrapper<ServiceReference.IBridgeService>(valueA, valueB).Channel;
         }
 
         /// <summary>
