@@ -1,5 +1,4 @@
 using System;
-using System.Security.Cryptography;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using Midas;
@@ -129,7 +128,7 @@ namespace Ledger.Bridge
             // one-element array holding "".
             if (Params is System.DBNull)
                 Params = "";
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 pArrParams = (object[])Params;
             else
             {
